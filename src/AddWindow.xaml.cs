@@ -81,8 +81,7 @@ namespace ActShortcuter
             this.Close();
             if (this.ADD == true)
             {
-                // Link holds the target as last read by TextChenge, not necessarily the box text.
-                Main.AddImage(Link, this.textBox_Copy.Text, sendPath, sendPath2, this.textBox2.Text);
+                Main.AddImage(this.textBox.Text, this.textBox_Copy.Text, sendPath, sendPath2, this.textBox2.Text);
             }
             else
             {

@@ -867,9 +867,11 @@ namespace ActShortcuter
                     var data = MainWindow.SaveDateXML.IconsData[i];
                     if (this.ImageUpdate(image, images[i].Item2, data.Path, data.Name, data.IconPath, data.IconPathSave))
                     {
+                        images.RemoveAt(i);
                         MainWindow.SaveDateXML.IconsData.RemoveAt(i);
+                        Re_depiction();
                         SaveDataXML.saveXml(SaveDateXML);
-                        i--;
+                        break;
                     }
                     else
                     {

@@ -72,7 +72,8 @@ namespace ActShortcuter
         /// <summary>
         /// MemberwiseClone already copies value fields and string references. Only the lists get
         /// new instances, so adding to or removing from the copy's lists leaves the source alone.
-        /// IconData entries are cloned; PeriodicExecution entries are added as they are.
+        /// IconData and PeriodicExecution entries are cloned too, so editing the copy's entries
+        /// leaves the source's alone.
         /// </summary>
         internal SaveDataXML Copy()
         {
@@ -87,7 +88,7 @@ namespace ActShortcuter
             }
             for (int i = 0; i < this.PeriodicExecutions.Count; i++)
             {
-                NewXML.PeriodicExecutions.Add(this.PeriodicExecutions[i]);
+                NewXML.PeriodicExecutions.Add(this.PeriodicExecutions[i].Copy());
             }
 
             return NewXML;

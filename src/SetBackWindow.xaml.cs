@@ -691,7 +691,8 @@ namespace ActShortcuter
             var delta = Math.Sign(e.Delta);
             if (Hour + delta > 23)
             {
-                Hour = 0;
+                // Going up from 23 wraps to 0 (-1, then +1).
+                Hour = -1;
             }
             else if (Hour + delta < 0)
             {
@@ -771,7 +772,9 @@ namespace ActShortcuter
             calender.IsEnabled = !(bool)radioButton.IsChecked;
             week.IsEnabled = (bool)radioButton.IsChecked;
 
-            if (listBox1.SelectedIndex == -1)
+            // ChengeOK is false while listBox1_SelectionChanged shows an entry; the entry keeps
+            // its own date or weekdays then.
+            if (listBox1.SelectedIndex == -1 || !ChengeOK)
             {
                 return;
             }
@@ -880,8 +883,7 @@ namespace ActShortcuter
                 return;
             }
 
-            // Hour and Minutes are cleared here. In the dated branch they are refilled by the
-            // TextChanged handlers of textBox6 and textBox6_Copy as the time is shown.
+            // Hour and Minutes are cleared here, and set to the selected entry's time below.
             Hour = 0;
             Minutes = 0;
             int index = listBox1.SelectedIndex;
@@ -898,6 +900,17 @@ namespace ActShortcuter
             Grid1.IsEnabled = true;
             ChengeOK = false;
             var p = SaveDateXML.PeriodicExecutions[index];
+            Hour = p.Hour;
+            Minutes = p.Minutes;
+            textBox6.Text = p.Hour.ToString("00");
+            textBox6_Copy.Text = p.Minutes.ToString("00");
+            checkBox.IsChecked = false;
+            checkBox1.IsChecked = false;
+            checkBox2.IsChecked = false;
+            checkBox3.IsChecked = false;
+            checkBox4.IsChecked = false;
+            checkBox5.IsChecked = false;
+            checkBox6.IsChecked = false;
             // A Year other than -1 means a single dated run. Year 0 is treated as no date chosen,
             // and today is shown.
             if (p.Year != -1)
@@ -919,16 +932,6 @@ namespace ActShortcuter
                 textBox5.Text = p.Link;
                 textBox4.Text = p.Name;
                 textBox8.Text = p.Argument;
-
-                textBox6.Text = p.Hour.ToString("00");
-                textBox6_Copy.Text = p.Minutes.ToString("00");
-                checkBox.IsChecked = false;
-                checkBox1.IsChecked = false;
-                checkBox2.IsChecked = false;
-                checkBox3.IsChecked = false;
-                checkBox4.IsChecked = false;
-                checkBox5.IsChecked = false;
-                checkBox6.IsChecked = false;
             }
             else
             {
