@@ -70,10 +70,9 @@ namespace ActShortcuter
         public bool IsMax;
 
         /// <summary>
-        /// MemberwiseClone already copies value fields and string references. Only the lists get
-        /// new instances, so adding to or removing from the copy's lists leaves the source alone.
-        /// IconData and PeriodicExecution entries are cloned too, so editing the copy's entries
-        /// leaves the source's alone.
+        /// MemberwiseClone already copies value fields and string references. The lists and their
+        /// IconData and PeriodicExecution entries get new instances, so adding, removing or
+        /// editing entries in the copy leaves the source alone.
         /// </summary>
         internal SaveDataXML Copy()
         {
