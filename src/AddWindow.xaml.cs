@@ -108,11 +108,11 @@ namespace ActShortcuter
         }
         private void textBox_TextChanged_1(object sender, TextChangedEventArgs e)
         {
-            TextChenge();
             if(string.IsNullOrEmpty(textBox1.Text))
             {
                 sendPath2 = "";
             }
+            TextChenge();
         }
 
         /// <summary>
@@ -131,7 +131,7 @@ namespace ActShortcuter
                 {
                     try
                     {
-                        var Client = new MyWebClient();
+                        using var Client = new MyWebClient();
                         Uri uri = new(Link);     //ファビコンURL取得
                         // Keeps only scheme, host and port, so any path or query in the target is
                         // dropped before the icon name is added.

@@ -137,7 +137,13 @@ namespace ActShortcuter
                                 }
                                 catch
                                 {
-                                    Process.Start(PeriodicExecutions[i].Link, PeriodicExecutions[i].Argument); continue;
+                                    try
+                                    {
+                                        Process.Start(PeriodicExecutions[i].Link, PeriodicExecutions[i].Argument); continue;
+                                    }
+                                    catch
+                                    {
+                                    }
                                 }
                             }
                         }

@@ -438,7 +438,7 @@ namespace ActShortcuter
                 }
                 try
                 {
-                    var bitmap = new System.Drawing.Bitmap(System.IO.Path.Combine(this.PicturesPath, SaveDateXML.BackImage));
+                    using var bitmap = new System.Drawing.Bitmap(System.IO.Path.Combine(this.PicturesPath, SaveDateXML.BackImage));
                     using (MemoryStream ms = new MemoryStream())
                     {
                         bitmap.Save(ms, ImageFormat.Png);
@@ -609,13 +609,13 @@ namespace ActShortcuter
             SaveDataXML TSD = SaveDateXML.Copy();
             var SBW = new SetBackWindow(TSD, this.PicturesPath);
             SBW.ShowDialog();
+            this.Topmost = TC;
             if(SBW.save)
             {
                 lock (MainWindow.SaveDateXML)
                 {
                     MainWindow.SaveDateXML = TSD;
                     Component1.SaveDataXML = TSD;
-                    this.Topmost = TC;
                     // Rebuilt after the swap so icon sizes and pictures follow the new ImageSize.
                     ReSetSpanel();
                     BackImageUpdate();

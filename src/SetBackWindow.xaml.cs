@@ -372,7 +372,7 @@ namespace ActShortcuter
             {
                 try
                 {
-                    AddWindow.MyWebClient wc = new AddWindow.MyWebClient();
+                    using AddWindow.MyWebClient wc = new AddWindow.MyWebClient();
                     Uri uri = new Uri(path);
                     // Only the scheme and host are kept, so a link to any page of a site fetches
                     // the favicon at the site root.
@@ -474,13 +474,14 @@ namespace ActShortcuter
             }
             if (this.listBox.SelectedIndex != -1)
             {
-                // A change of target re-derives the icon. TextChenge returns the name of the saved
-                // copy, or "" when nothing was copied.
+                // A change of target re-derives the icon of an entry with no icon path of its own.
+                // TextChenge returns the name of the saved copy, or "" when nothing was copied.
                 if (sender == textBox1)
                 {
                     try
                     {
-                        SaveDateXML.IconsData[this.listBox.SelectedIndex].IconPathSave = TextChenge();
+                        if (string.IsNullOrEmpty(SaveDateXML.IconsData[this.listBox.SelectedIndex].IconPath))
+                            SaveDateXML.IconsData[this.listBox.SelectedIndex].IconPathSave = TextChenge();
                     }
                     catch (Exception ex)
                     {
@@ -513,10 +514,10 @@ namespace ActShortcuter
                                 SaveDateXML.IconsData[this.listBox.SelectedIndex].IconPathSave = TextChenge();
                             }
                         }
-                        else
+                        else if (this.textBox2.Text == "")
                         {
                             sendPath2 = "";
-                            TextChenge();
+                            SaveDateXML.IconsData[this.listBox.SelectedIndex].IconPathSave = TextChenge();
                         }
                     }
                     catch (Exception ex)
@@ -584,7 +585,7 @@ namespace ActShortcuter
                     // BackImage holds "standard" for the bundled image, "" for none, or else the
                     // name of the copy under filePath.
                     SaveDateXML.BackImage = name;
-                    Bitmap img = new Bitmap(Path.Combine(filePath, name));
+                    using Bitmap img = new Bitmap(Path.Combine(filePath, name));
                     using (var ms = new MemoryStream())
                     {
                         img.Save(ms, ImageFormat.Png);
@@ -866,9 +867,9 @@ namespace ActShortcuter
             {
                 SaveDateXML.PeriodicExecutions.RemoveAt(listBox1.SelectedIndex);
                 listBox1.Items.RemoveAt(listBox1.SelectedIndex);
-                if (listBox1.Items.Count > -1)
+                if (listBox1.Items.Count > 0)
                 {
-                    listBox1.SelectedIndex = 1;
+                    listBox1.SelectedIndex = 0;
                 }
             }
         }

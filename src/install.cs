@@ -86,10 +86,10 @@ namespace ActShortcuter
             try
             {
 
-                // Any failure here, including a missing value or key, is swallowed so uninstall
-                // still reaches the settings prompt.
+                // A missing value is skipped, and any failure here, such as a missing key, is
+                // swallowed so uninstall still reaches the settings prompt.
                 RegistryKey regkey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
-                regkey.DeleteValue("ActShortcutter");
+                regkey.DeleteValue("ActShortcutter", false);
                 regkey.Close();
             }
             catch
