@@ -32,9 +32,9 @@ namespace ActShortcuter
             // The interval is in 100 ns ticks, so 500 ticks is 0.05 ms and this poll runs about as
             // often as the dispatcher allows.
             Timer.Interval = new TimeSpan(500L);
-            // This timer ticks on the UI thread, so TimeCheck can open windows or shut down
+            // This timer ticks on the UI thread, so IpcCheck can open windows or shut down
             // without marshalling.
-            Timer.Tick += TimeCheck;
+            Timer.Tick += IpcCheck;
             Timer.Start();
             // Timer1 is started only by TimerStatCheck, once the clock reaches second 0, so its
             // one-minute ticks line up with minute boundaries.
@@ -50,7 +50,6 @@ namespace ActShortcuter
             this.toolStripMenuItem2.Click += Open;
             this.toolStripMenuItem3.Click += this.OpenSetting;
             this.toolStripMenuItem4.Click += ToolStripMenuItem4_Click;
-            string ExeFolderPath = Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName;
             if (!Directory.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Melvabex", "ActShortcutter")))
             {
                 Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Melvabex", "ActShortcutter", "pictures"));
@@ -115,9 +114,9 @@ namespace ActShortcuter
                         // The Day value is cast to WeekEnum and its name text is searched for
                         // today's English DayOfWeek name, so the enum member names must contain
                         // those names.
-                        string str = ((WeekEnum)PeriodicExecutions[i].Day).ToString();
-                        string str1 = dateTime.DayOfWeek.ToString();
-                        if (str.Contains(str1))
+                        string weekname = ((WeekEnum)PeriodicExecutions[i].Day).ToString();
+                        string nowweek = dateTime.DayOfWeek.ToString();
+                        if (weekname.Contains(nowweek))
                         {
                             if (TimeCheck(dateTime, PeriodicExecutions[i].Hour, PeriodicExecutions[i].Minutes))
                             {
@@ -206,7 +205,7 @@ namespace ActShortcuter
         }
 
 
-        private void TimeCheck(object sender, EventArgs eventArgs)
+        private void IpcCheck(object sender, EventArgs eventArgs)
         {
             if (App1.IpcServer != null)
             {
