@@ -137,7 +137,6 @@ namespace ActShortcuter
                         // dropped before the icon name is added.
                         string url = uri.GetLeftPart(UriPartial.Authority) + "/favicon.ico";
                         Client.DownloadFile(url, Path.Combine(filePath, NewFile));  //ファビコン保存
-                        Client.Dispose();
 
                         this.image.Source = new BitmapImage(new Uri(Path.Combine(filePath, NewFile)));
                         this.sendPath2 = NewFile;
@@ -165,7 +164,7 @@ namespace ActShortcuter
                     {
                         // Overwriting lets a reused name replace an older copy instead of
                         // throwing.
-                        File.Copy(Link, (Path.Combine(filePath, NewFile)), true);
+                        File.Copy(Link, Path.Combine(filePath, NewFile), true);
                         Thread.Sleep(100);
                         this.sendPath2 = NewFile;
                         this.image.Source = new BitmapImage(new Uri(Path.Combine(filePath, NewFile)));
@@ -308,7 +307,7 @@ namespace ActShortcuter
                 // Scales the caption with the tile. Size 100 gives (91/90)*17, about 17.2, and
                 // size 55 gives about 8.7. At size 9 or less the result is zero or negative, which
                 // FontSize does not accept.
-                textBlock.FontSize = ((size - 9f) / 90f) * (17);
+                textBlock.FontSize = (size - 9f) / 90f * 17;
             }
             else
             {

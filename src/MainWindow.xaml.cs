@@ -210,11 +210,11 @@ namespace ActShortcuter
                 this.Width = s.WorkingArea.Width;
                 this.Height = s.WorkingArea.Height;
                 this.ResizeMode = System.Windows.ResizeMode.CanMinimize;
-                wSzcg.Content = $"⿻";
+                wSzcg.Content = "⿻";
             }
             else
             {
-                wSzcg.Content = $"☐";
+                wSzcg.Content = "☐";
                 SaveDateXML.IsMax = false;
                 isMax = false;
                 Top = bTop;
@@ -392,8 +392,7 @@ namespace ActShortcuter
                 {
                     try
                     {
-                        var Path = System.IO.Path.Combine(PicturesPath, path2);
-                        image.Source = new BitmapImage(new Uri(Path));
+                        image.Source = new BitmapImage(new Uri(Path.Combine(PicturesPath, path2)));
                     }
                     catch
                     {
@@ -624,15 +623,15 @@ namespace ActShortcuter
                     {
                         // Empty content hides only the glyphs; the buttons keep their place and
                         // still respond to clicks.
-                        wCls.Content = $"";
-                        wMin.Content = $"";
-                        wSzcg.Content = $"";
+                        wCls.Content = "";
+                        wMin.Content = "";
+                        wSzcg.Content = "";
                     }
                     else
                     {
-                        wCls.Content = $"✕";
-                        wMin.Content = $"—";
-                        wSzcg.Content = $"□";
+                        wCls.Content = "✕";
+                        wMin.Content = "—";
+                        wSzcg.Content = "□";
                     }
                     if (SaveDateXML.ControlVisible)
                     {
@@ -767,15 +766,15 @@ namespace ActShortcuter
             }
             if (!SaveDateXML.button)
             {
-                wCls.Content = $"";
-                wMin.Content = $"";
-                wSzcg.Content = $"";
+                wCls.Content = "";
+                wMin.Content = "";
+                wSzcg.Content = "";
             }
             else
             {
-                wCls.Content = $"✕";
-                wMin.Content = $"—";
-                wSzcg.Content = $"□";
+                wCls.Content = "✕";
+                wMin.Content = "—";
+                wSzcg.Content = "□";
             }
             // Setting the slider raises ValueChanged, which applies the opacity now that end is
             // true. An unchanged value of 100 raises nothing, and the opacity stays 1.

@@ -125,8 +125,8 @@ namespace ActShortcuter
             {
                 this.label1.Content = ((int)this.slider.Value).ToString() + "×" + ((int)this.slider.Value).ToString();
                 size = (int)this.slider.Value;
-                this.image1.Height = (double)size;
-                this.image1.Width = (double)size;
+                this.image1.Height = size;
+                this.image1.Width = size;
                 SaveDateXML.ImageSize = size;
 
                 if (size <= 100)
@@ -134,7 +134,7 @@ namespace ActShortcuter
                     // Font size grows linearly with icon size up to 100 and is capped at 17 above
                     // it. Size 64 gives (64 - 9) / 90 * 17 ≈ 10.4, size 10 gives about 0.19, and
                     // size 100 gives about 17.2.
-                    textBlock.FontSize = (float)(size - 9) / (float)90 * (float)17;
+                    textBlock.FontSize = (float)(size - 9) / 90 * 17;
                 }
                 else
                 {
@@ -173,15 +173,15 @@ namespace ActShortcuter
             comboBox.SelectedIndex = SaveDateXML.BackType;
             checkBox9.IsChecked = SaveDateXML.ControlVisible;
             size = SaveDateXML.ImageSize;
-            image1.Height = (double)size;
-            image1.Width = (double)size;
+            image1.Height = size;
+            image1.Width = size;
             Canvas.SetTop(textBlock, Canvas.GetTop(image1) + image1.Height);
             Canvas.SetLeft(textBlock, Canvas.GetLeft(image1));
-            textBlock.Width = size; ;
+            textBlock.Width = size;
             // The sizing above is repeated because assigning an unchanged value raises no
             // ValueChanged. The slider's range of 10 to 200 also coerces the value, and the
             // handler then writes the coerced size back to ImageSize.
-            slider.Value = (double)size;
+            slider.Value = size;
 
             if (SaveDateXML.BackImage == "standard")
             {
@@ -247,8 +247,7 @@ namespace ActShortcuter
                 // shown here.
                 if (textBox2.Text == "" && textBox1.Text == "")
                 {
-                    Bitmap img = null;
-                    img = Properties.Resources.NO_Image;
+                    Bitmap img = Properties.Resources.NO_Image;
                     // BitmapCacheOption.OnLoad reads the whole stream during Create, so the image
                     // stays valid after the using block disposes the stream.
                     using (var ms = new MemoryStream())
@@ -274,8 +273,7 @@ namespace ActShortcuter
                 textBox3.Text = "";
                 textBox7.Text = "";
 
-                Bitmap img = null;
-                img = Properties.Resources.NO_Image;
+                Bitmap img = Properties.Resources.NO_Image;
                 using (var ms = new MemoryStream())
                 {
                     img.Save(ms, ImageFormat.Png);
@@ -359,7 +357,7 @@ namespace ActShortcuter
             int num = 0;
             while (true)
             {
-                name = "temp" + (num).ToString() + ".ico";
+                name = "temp" + num.ToString() + ".ico";
                 if (!File.Exists(Path.Combine(filePath, name)))
                 {
                     break;
@@ -377,7 +375,6 @@ namespace ActShortcuter
                     // Only the scheme and host are kept, so a link to any page of a site fetches
                     // the favicon at the site root.
                     wc.DownloadFile(uri.GetLeftPart(System.UriPartial.Authority) + "/favicon.ico", Path.Combine(filePath, name));
-                    wc.Dispose();
                     this.image1.Source = new BitmapImage(new Uri(Path.Combine(filePath, name)));
                     sendPath2 = name;
                     return sendPath2;
@@ -387,8 +384,7 @@ namespace ActShortcuter
                     // A failed download shows the placeholder and falls through to the file
                     // checks. A URL is not an existing file, so the method ends with the
                     // placeholder and returns "".
-                    Bitmap img = null;
-                    img = Properties.Resources.NO_Image;
+                    Bitmap img = Properties.Resources.NO_Image;
                     using (var ms = new MemoryStream())
                     {
                         img.Save(ms, ImageFormat.Png);
@@ -438,8 +434,7 @@ namespace ActShortcuter
             }
             else
             {
-                Bitmap img = null;
-                img = Properties.Resources.NO_Image;
+                Bitmap img = Properties.Resources.NO_Image;
                 using (var ms = new MemoryStream())
                 {
                     img.Save(ms, ImageFormat.Png);
@@ -556,13 +551,13 @@ namespace ActShortcuter
             }
             try
             {
-                if (File.Exists(this.textBox.Text) && Check.CheckImageFile(Path.Combine(this.textBox.Text)))
+                if (File.Exists(this.textBox.Text) && Check.CheckImageFile(this.textBox.Text))
                 {
                     // The background is copied into filePath under a "Back" name. An existing copy
                     // is deleted so its name can be reused; when the delete throws, the loop moves
                     // on to another numbered name.
                     int i = 0;
-                    string name = "Back" + (i).ToString();
+                    string name = "Back" + i.ToString();
                     while (true)
                     {
                         if (!File.Exists(Path.Combine(filePath, name)))
@@ -578,7 +573,7 @@ namespace ActShortcuter
                         {
 
                         }
-                        name = "Back" + (i).ToString();
+                        name = "Back" + i.ToString();
                         i++;
                     }
                     File.Copy(this.textBox.Text, Path.Combine(filePath, name), true);
@@ -918,7 +913,6 @@ namespace ActShortcuter
             {
                 calender.IsEnabled = true;
                 week.IsEnabled = false;
-                radioButton1.IsChecked = true;
                 radioButton1.IsChecked = true;
                 DateTime dt;
                 if (p.Year == 0)
