@@ -808,31 +808,31 @@ namespace ActShortcuter
 
                 if ((bool)checkBox.IsChecked)
                 {
-                    day += 1;
+                    day += (int)WeekEnum.Sunday;
                 }
                 if ((bool)checkBox1.IsChecked)
                 {
-                    day += 2;
+                    day += (int)WeekEnum.Monday;
                 }
                 if ((bool)checkBox2.IsChecked)
                 {
-                    day += 4;
+                    day += (int)WeekEnum.Tuesday;
                 }
                 if ((bool)checkBox3.IsChecked)
                 {
-                    day += 8;
+                    day += (int)WeekEnum.Wednesday;
                 }
                 if ((bool)checkBox4.IsChecked)
                 {
-                    day += 16;
+                    day += (int)WeekEnum.Thursday;
                 }
                 if ((bool)checkBox5.IsChecked)
                 {
-                    day += 32;
+                    day += (int)WeekEnum.Friday;
                 }
                 if ((bool)checkBox6.IsChecked)
                 {
-                    day += 64;
+                    day += (int)WeekEnum.Saturday;
                 }
 
                 // Year and Month of -1 mark the entry as weekly. Day then holds the weekday bits
@@ -935,39 +935,39 @@ namespace ActShortcuter
                 // checkBox_Click. With 5, checkBox2 is checked (leaving 1) and then checkBox
                 // (leaving 0).
                 int day = p.Day;
-                if (day >= 64)
+                if (day >= (int)WeekEnum.Saturday)
                 {
-                    day -= 64;
+                    day -= (int)WeekEnum.Saturday;
                     checkBox6.IsChecked = true;
                 }
-                if (day >= 32)
+                if (day >= (int)WeekEnum.Friday)
                 {
-                    day -= 32;
+                    day -= (int)WeekEnum.Friday;
                     checkBox5.IsChecked = true;
                 }
-                if (day >= 16)
+                if (day >= (int)WeekEnum.Thursday)
                 {
-                    day -= 16;
+                    day -= (int)WeekEnum.Thursday;
                     checkBox4.IsChecked = true;
                 }
-                if (day >= 8)
+                if (day >= (int)WeekEnum.Wednesday)
                 {
-                    day -= 8;
+                    day -= (int)WeekEnum.Wednesday;
                     checkBox3.IsChecked = true;
                 }
-                if (day >= 4)
+                if (day >= (int)WeekEnum.Tuesday)
                 {
-                    day -= 4;
+                    day -= (int)WeekEnum.Tuesday;
                     checkBox2.IsChecked = true;
                 }
-                if (day >= 2)
+                if (day >= (int)WeekEnum.Monday)
                 {
-                    day -= 2;
+                    day -= (int)WeekEnum.Monday;
                     checkBox1.IsChecked = true;
                 }
-                if (day >= 1)
+                if (day >= (int)WeekEnum.Sunday)
                 {
-                    day -= 1;
+                    day -= (int)WeekEnum.Sunday;
                     checkBox.IsChecked = true;
                 }
                 calender.IsEnabled = false;
